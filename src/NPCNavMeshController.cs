@@ -145,7 +145,7 @@ public class NPCNavMeshController : MonoBehaviour
 
     }
 
-    void Update()
+    protected virtual void Update()
     {
         //Disallow Z or X Rotation
         if (transform.eulerAngles.x != 0 || transform.eulerAngles.z != 0)

@@ -1,0 +1,6 @@
+namespace Phoenix.Gameplay
+{
+	public interface IAction
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Phoenix.Ui
+{
+	public interface IScreenFader
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Phoenix.Ui.MGX
+{
+	public class PosMGXJournal
+	{
+	}
+}
