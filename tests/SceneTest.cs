@@ -7,8 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Builds the example's scene afresh for each test, with the game's GUI state cleared, and
-/// captures what the game logs.
+/// Builds the example's scene afresh for each test, with the game's GUI state cleared, runs its
+/// first frame (every Start) and captures what the game logs.
 /// </summary>
 public abstract class SceneTest : IDisposable
 {
@@ -22,6 +22,7 @@ public abstract class SceneTest : IDisposable
         PosGuiLayers.NoWalking = PosGuiLayers.NoTeleporting = PosGuiLayers.Paused = false;
         ExampleScene.Build();
         Console.SetOut(log);
+        Engine.Run(0);
     }
 
     protected string Log { get { return log.ToString(); } }
