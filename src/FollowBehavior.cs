@@ -31,9 +31,9 @@ public class FollowBehavior : MonoBehaviour
 
 	public void Update ()
 	{
-		// The follow logic runs only while IsPaused is true; the else branch stores speed and
-		// halts the agent.
-		if (PosGuiLayers.IsPaused ()) {
+		// The follow logic runs while the game is not paused; on pause the else branch stores the
+		// speed and halts the agent, and followPaused resumes it afterwards.
+		if (!PosGuiLayers.IsPaused ()) {
             // Lazily resolves the probe and agent if Start ran before the controller had them.
             if (this.xaitMoveComponent == null) {
 				xaitProbeObj = this.GetComponent<NPCNavMeshController> ().xaitProbeObj;
