@@ -97,6 +97,10 @@ public class PlayerTests : SceneTest
         player.useCustomStoppingDistance = true;
         player.customStoppingDistance = 2;
         player.transform.eulerAngles = new Vector3(20, 45, 10);
+        Part<GabrielWatcher>("Player").LateUpdate();
+        Assert.Equal(0, player.transform.eulerAngles.x);
+        Assert.Equal(0, player.transform.eulerAngles.z);
+        player.transform.eulerAngles = new Vector3(20, 45, 10);
         Run(0);
         Assert.Equal(0, player.transform.eulerAngles.x);
         Assert.Equal(0, player.transform.eulerAngles.z);
