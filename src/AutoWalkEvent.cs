@@ -89,7 +89,7 @@ public class AutoWalkEvent : GameEvent
             walkInterrupted = false;
             if (useMarkerVariable) {
 				// The marker name comes from the global context; a missing or unmatched name
-				// leaves destination null and the distance check below throws.
+				// leaves destination null, and the lookup by destinationName below fills it.
 				destination = GameObject.Find(PosScript.GlobalContext.Get<string>("AutoWalkMarker"));
 			}
                 // Any argument other than None replaces the destination again, so it wins over the
@@ -98,6 +98,9 @@ public class AutoWalkEvent : GameEvent
                 {
                     destination = GameObject.Find(PosScript.GlobalContext.Get<string>(destinationMarkerArgument.ToString()));
                 }
+				if (!destination) {
+					this.destination = GameObject.Find (destinationName);
+				}
 			obj = GameObject.Find(objName);
 			if (obj == null) {
 				obj = PosGuiLayers.FindPlayer ();
@@ -120,9 +123,6 @@ public class AutoWalkEvent : GameEvent
 					this.xaitMoveComponent = obj.GetComponent<NavMeshAgent> ();
 				}
 
-				if (!destination) {
-					this.destination = GameObject.Find (destinationName);
-				}
 				// Running raises agent speed to 3 and switches to MotionGroup2; Stop restores 2
 				// and MotionGroup1 only when running is set.
 				if (running && this.xaitMoveComponent != null) {
@@ -270,7 +270,7 @@ public class AutoWalkEvent : GameEvent
 						obj.GetComponent<CharacterProperties> ().currentLocomotionGroup = "MotionGroup1";
 					}
 				}
-				if (obj.GetComponent<NavMeshAgent> () && done) {
+				if (obj.GetComponent<NavMeshAgent> () && done && destination) {
 					this.distanceToDestination = Vector3.Distance (this.obj.transform.position, this.destination.transform.position);
 					// Snaps onto the marker only when more than 0.1 away; leg animation is
 					// disabled around the move so the jump is not animated.

@@ -88,16 +88,15 @@ public class GabrielWatcher : CharacterWatcher
       GetComponent<HeadLookControllerAdvanced>().targetObject = GetComponent<HeadLookControllerAdvanced>().defaultTargetObject;
       if(GameObject.Find("ScreenWipeManager"))
       {
-           
+       RaycastHit clickHit = hit;
        GameObject.Find("ScreenWipeManager").GetComponent<ScreenWipeTeleportFade>().DoFade(delegate
        {
         // The camera is fetched again inside the callback because it runs later, after the fade.
         mainCamera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
         currentCameraCullingMask = mainCamera.cullingMask;
        
-        // The hit field is read when the fade callback runs, not at click time, so it holds the
-        // most recent raycast.
-        if(hit.collider.gameObject.layer == groundLayer)
+        // The hit is kept from the double click, so clicks made during the fade do not move the jump.
+        if(clickHit.collider.gameObject.layer == groundLayer)
         {
          GetComponent<ClickCharacterNavMeshController>().StopAllCoroutines();
          GetComponent<ClickCharacterNavMeshController>().xaitMoveComponent.Stop();
@@ -115,7 +114,7 @@ public class GabrielWatcher : CharacterWatcher
          // was found the character stays put.
          do
          {
-          check = NavMesh.SamplePosition(hit.point, out navMeshHit, delta, NavMesh.AllAreas);
+          check = NavMesh.SamplePosition(clickHit.point, out navMeshHit, delta, NavMesh.AllAreas);
           delta = delta*2.0f;
          }while(!check && delta < 1000.0f);
          if(check)

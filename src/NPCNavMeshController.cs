@@ -99,12 +99,11 @@ public class NPCNavMeshController : MonoBehaviour
 
 
 
-        // Searches for "Click_XAITProbe", but the probe is renamed to name + "Click_XAITProbe"
-        // further down. That search only matches when name is empty, so in other cases a new click
-        // probe is instantiated each time.
-        if (GameObject.Find("Click_XAITProbe"))
+        // Reuses the click probe renamed to name + "Click_XAITProbe" further down, so that calling
+        // Start again does not spawn a second one.
+        if (GameObject.Find(name + "Click_XAITProbe"))
         {
-            clickXaitProbeObj = GameObject.Find("Click_XAITProbe");
+            clickXaitProbeObj = GameObject.Find(name + "Click_XAITProbe");
         }
         else
         {
@@ -373,14 +372,15 @@ public class NPCNavMeshController : MonoBehaviour
         //Generate our rotation targets
         if (!GameObject.Find(name + "_TurnTargetMarker"))
         {
-            // Both markers are only created when the first one is missing. If _TurnTargetMarker
-            // exists but turnEndTarget2 is null, the uses of turnEndTarget2 further down throw.
+            // Both markers are only created when the first one is missing; otherwise both are found
+            // by name.
             turnEndTarget = new GameObject(name + "_TurnTargetMarker");
             turnEndTarget2 = new GameObject(name + "_TurnTargetMarker2");
         }
         else if (turnEndTarget == null)
         {
             turnEndTarget = GameObject.Find(name + "_TurnTargetMarker");
+            turnEndTarget2 = GameObject.Find(name + "_TurnTargetMarker2");
         }
 
 
@@ -391,6 +391,7 @@ public class NPCNavMeshController : MonoBehaviour
         if (GetComponent<PathFromCurveController>().isWalking)
         {
             GetComponent<PathFromCurveController>().rotationReady = false;
+            turnEndTarget2.transform.position = walkDestination;
             turnEndTarget.transform.LookAt(walkDestination);
 
         }
@@ -900,6 +901,7 @@ public class NPCNavMeshController : MonoBehaviour
 
     public void StartWalking(Vector3 walkDestination)
     {
+        StopCoroutine("HeadControllerRangeCheck");
         StartCoroutine("HeadControllerRangeCheck", walkDestination);
 
         //Figure out what the walk speed is
@@ -924,6 +926,7 @@ public class NPCNavMeshController : MonoBehaviour
 
     public void StartChangingDirection(Vector3 walkDestination)
     {
+        StopCoroutine("HeadControllerRangeCheck");
         StartCoroutine("HeadControllerRangeCheck", walkDestination);
 
         //Figure out what the walk speed is

@@ -28,9 +28,13 @@ public class PathFromCurveXAITCurveGenerator : MonoBehaviour {
         //Add the corners to rawpath
         float tempOffsetY = 0.05f;
         // The y shift lines the first corner up with the character's real height, because NavMesh
-        // corners sit on the baked mesh surface. The earlier 0.05 value is always overwritten
-        // here.
-        tempOffsetY = obj.GetComponent<PathFromCurveController>().startYValue - xaitMove.corners[0].y;
+        // corners sit on the baked mesh surface. The earlier 0.05 value is overwritten whenever
+        // the path has corners; an empty path (none found) makes empty curves below.
+        if (xaitMove.corners.Length > 0)
+        {
+            tempOffsetY = obj.GetComponent<PathFromCurveController>().startYValue - xaitMove.corners[0].y;
+            oldCorner = xaitMove.corners[startCorner];
+        }
 
 
         // Only runs when GeneratePath has authorised it and the character is not following a path.
@@ -49,7 +53,6 @@ public class PathFromCurveXAITCurveGenerator : MonoBehaviour {
             }
             // The first corner gets distance 0 plus the offset. For example, an offset of 1.2 with
             // corners 3 units apart gives keys at 1.2 and 4.2.
-            oldCorner = xaitMove.corners[startCorner];
             for (cornerIterator = startCorner; cornerIterator < xaitMove.corners.Length; cornerIterator++)
             {
                 tempTotalDistance = Vector3.Distance(xaitMove.corners[cornerIterator], oldCorner) + tempTotalDistance;

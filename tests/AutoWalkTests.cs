@@ -32,7 +32,7 @@ public class AutoWalkTests : SceneTest
     }
 
     [Fact]
-    public void AMissingMarkerIsLoggedAndTheSequenceEnds()
+    public void AMissingMarkerFallsBackToTheDestinationNameElseIsLoggedAndTheSequenceEnds()
     {
         PosScript.GlobalContext.Set("AutoWalkMarker", "Nowhere");
         ExampleScene.Command("play PlayerToMarker");
@@ -41,6 +41,50 @@ public class AutoWalkTests : SceneTest
         Assert.Contains("PlayerToMarker has no destination", Log);
         Assert.True(Part<Sequence>("PlayerToMarker").isStopped);
         AssertNear(new Vector3(0, 0, -4), Find("Player").transform.position);
+
+        Find("PlayerToMarker_AutoWalk").GetComponent<AutoWalkEvent>().destinationName = "MarkerA";
+        ExampleScene.Command("play PlayerToMarker");
+        Run(10);
+        AssertNear(MarkerA, Find("Player").transform.position);
+    }
+
+    [Fact]
+    public void AnAgentCharacterWithNoDestinationNameEndsItsWalkWithOnlyAWarning()
+    {
+        Find("Walker").AddComponent<NavMeshAgent>();
+        PosScript.GlobalContext.Set("EventArg1", "MarkerB");
+        ExampleScene.Command("play WalkerByArgument");
+        Run(10);
+        Assert.Contains("WalkerByArgument has no destination", Log);
+        Assert.DoesNotContain("Exception", Log);
+        AssertNear(MarkerB, Find("Walker").transform.position);
+    }
+
+    [Fact]
+    public void AnNPCSharingAnotherOnesNameWalksToo()
+    {
+        Part<NPCNavMeshController>("Walker").startWalkEvent(MarkerA);
+        Run(1);
+        GameObject follower = Find("Follower");
+        follower.GetComponent<FollowBehavior>().targetObject = null;
+        follower.name = "Walker";
+        follower.GetComponent<NPCNavMeshController>().startWalkEvent(new Vector3(4, 0, 2));
+        Run(8);
+        AssertNear(new Vector3(4, 0, 2), follower.transform.position);
+    }
+
+    [Fact]
+    public void WithNoNavMeshTheWalkIsRefusedAndItsPathUsedUp()
+    {
+        Engine.Reset();
+        GameObject lone = new GameObject("Lone");
+        lone.AddComponent<NPCNavMeshController>();
+        lone.AddComponent<PathFromCurveController>();
+        Run(0);
+        lone.GetComponent<NPCNavMeshController>().startWalkEvent(new Vector3(3, 0, 0));
+        Run(2);
+        Assert.Contains("Could not start walk, path had a length of 0", Log);
+        Assert.False(lone.GetComponent<PathFromCurveController>().pathGenerationAuthorized);
     }
 
     [Fact]

@@ -23,11 +23,12 @@ public class PlayerTests : SceneTest
     }
 
     [Fact]
-    public void ADoubleClickTeleportsToTheNearestMeshPointFacingAwayFromWhereItStood()
+    public void ADoubleClickTeleportsToTheNearestMeshPointFacingAwayFromWhereItStoodWhateverIsClickedDuringTheFade()
     {
         ExampleScene.Command("click 700 300");
         ExampleScene.Command("click 700 300");
         Assert.Contains("Double click", Log);
+        ExampleScene.Command("click 790 300");
         Run(1);
         Transform player = Find("Player").transform;
         AssertNear(new Vector3(8, 0, 0), player.position, 0.001f);
