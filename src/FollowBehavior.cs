@@ -12,7 +12,7 @@ public class FollowBehavior : MonoBehaviour
 	public float speedDecreaseIncrement = 0.9f;
 	public GameObject xaitProbeObj;
 	public float initialSpeed = 1f;
-	public UnityEngine.NavMeshAgent xaitMoveComponent;
+	public NavMeshAgent xaitMoveComponent;
 	public float currentVelocity;
 	public bool followPaused = false;
 	private bool speedCheckAllowed = true;
@@ -24,7 +24,7 @@ public class FollowBehavior : MonoBehaviour
 	{
 		if (this.GetComponent<NPCNavMeshController> () != null) {
 			xaitProbeObj = this.GetComponent<NPCNavMeshController> ().xaitProbeObj;
-			xaitMoveComponent = this.GetComponent<NPCNavMeshController> ().xaitProbeObj.GetComponent<UnityEngine.NavMeshAgent> ();
+			xaitMoveComponent = this.GetComponent<NPCNavMeshController> ().xaitProbeObj.GetComponent<NavMeshAgent> ();
 			initialSpeed = this.GetComponent<NPCNavMeshController> ().motionGroup1Speed;
 		}
 	}
@@ -37,7 +37,7 @@ public class FollowBehavior : MonoBehaviour
             // Lazily resolves the probe and agent if Start ran before the controller had them.
             if (this.xaitMoveComponent == null) {
 				xaitProbeObj = this.GetComponent<NPCNavMeshController> ().xaitProbeObj;
-                xaitMoveComponent = this.GetComponent<NPCNavMeshController>().xaitProbeObj.GetComponent<UnityEngine.NavMeshAgent>();
+                xaitMoveComponent = this.GetComponent<NPCNavMeshController>().xaitProbeObj.GetComponent<NavMeshAgent>();
                 initialSpeed = this.GetComponent<NPCNavMeshController>().motionGroup1Speed;
 			}
             if (targetObject == null)

@@ -16,7 +16,7 @@ public class GabrielWatcher : CharacterWatcher
  float deltaTest;
  float currentYRotation;
  RaycastHit hit;
- UnityEngine.Vector3 teleportLocation;
+ Vector3 teleportLocation;
  Camera mainCamera;
  int currentCameraCullingMask;
  GameObject instance;

@@ -66,7 +66,7 @@ public class NPCNavMeshController : MonoBehaviour
     {
 
         //Create the object.
-        if (GameObject.Find(name + "_XAITProbe") as GameObject)
+        if (GameObject.Find(name + "_XAITProbe"))
         {
             // Reuses a probe already in the scene that carries this character's name, so that
             // calling Start again does not spawn a second probe.
@@ -892,7 +892,7 @@ public class NPCNavMeshController : MonoBehaviour
         }
 
         //3. Generate the path using sophisticated curve generation
-        ((UnityEngine.Component)xaitMoveComponent).GetComponent<PathFromCurveXAITCurveGenerator>().GeneratePath();
+        xaitMoveComponent.GetComponent<PathFromCurveXAITCurveGenerator>().GeneratePath();
 
         yield return new WaitForSeconds(.015f);
 
