@@ -94,7 +94,7 @@ public class AutoWalkEvent : GameEvent
 			}
                 // Any argument other than None replaces the destination again, so it wins over the
                 // marker variable.
-                if (destinationMarkerArgument.ToString().Equals("None") == false)
+                if (destinationMarkerArgument != argsEnum.None)
                 {
                     destination = GameObject.Find(PosScript.GlobalContext.Get<string>(destinationMarkerArgument.ToString()));
                 }

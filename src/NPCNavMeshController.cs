@@ -616,8 +616,6 @@ public class NPCNavMeshController : MonoBehaviour
                 }
 
             }
-            //Figure out what the turn speed multiplier is from our own settings
-            float tempTurnSpeedMultiplier = turnSpeedMultiplier;
 
 
 
@@ -630,14 +628,14 @@ public class NPCNavMeshController : MonoBehaviour
                 // Turn duration is proportional to the angle: 180 degrees takes 1 s times the
                 // multiplier when standing. While already walking it takes three times as long,
                 // which makes the change of direction gentler.
-                totalTime = (((turnAngle / 180) * tempTurnSpeedMultiplier) * 3);
+                totalTime = (((turnAngle / 180) * turnSpeedMultiplier) * 3);
 
 
 
             }
             else
             {
-                totalTime = (((turnAngle / 180) * tempTurnSpeedMultiplier));
+                totalTime = (((turnAngle / 180) * turnSpeedMultiplier));
 
 
             }

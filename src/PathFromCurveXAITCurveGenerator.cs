@@ -18,8 +18,7 @@ public class PathFromCurveXAITCurveGenerator : MonoBehaviour {
         //Declare important variables
         int startCorner = 0;
         int cornerIterator = 0;
-        Vector3 oldCorner = new Vector3(0, 0, 0);
-        Vector3 tempDistance;
+        Vector3 oldCorner = Vector3.zero;
         float tempTotalDistance = 0;
 
         //Start in on stuff
