@@ -107,17 +107,17 @@ public class GabrielWatcher : CharacterWatcher
          {
           GetComponent<LegAnimator>().enabled = false;
          }
-         bool check = false;
-         float delta = 2.0f;
+         bool found = false;
+         float sampleRadius = 2.0f;
          NavMeshHit navMeshHit = new NavMeshHit();
-         // Radii tried are 2, 4, 8 … 512; once delta reaches 1024 the loop ends, and if nothing
-         // was found the character stays put.
+         // Radii tried are 2, 4, 8 … 512; once sampleRadius reaches 1024 the loop ends, and if
+         // nothing was found the character stays put.
          do
          {
-          check = NavMesh.SamplePosition(clickHit.point, out navMeshHit, delta, NavMesh.AllAreas);
-          delta = delta*2.0f;
-         }while(!check && delta < 1000.0f);
-         if(check)
+          found = NavMesh.SamplePosition(clickHit.point, out navMeshHit, sampleRadius, NavMesh.AllAreas);
+          sampleRadius = sampleRadius*2.0f;
+         }while(!found && sampleRadius < 1000.0f);
+         if(found)
          {
           teleportLocation = navMeshHit.position;
           // Rotation is set before the move, so the character faces from its old spot toward the
